@@ -52,6 +52,7 @@ namespace LorsaTor.WordSearch.Example {
             GameObject prefabs = Make("Prefabs", root);
             prefabs.SetActive(false);
             game.zeichen = Make("zeichen", prefabs, typeof(Text), typeof(puzzlecharScript)).GetComponent<Text>();
+            game.zeichen.color = Color.black;
             game.gridImage = Make("gridImage", prefabs, typeof(Image)).GetComponent<Image>();
             game.imgLine = Make("imgLine", prefabs, typeof(Image));
 

@@ -610,6 +610,7 @@ public class gameScript : MonoBehaviour {
       }
 
       gameCount.text = "WORDS: " + this.wordsFound + " of " + this.wordsToFind;
+      nightClicked();
       // The banner is created only once and then just shown or hidden.
       RequestBanner();
       paused = false;
