@@ -115,6 +115,10 @@ namespace LorsaTor.WordSearch.Example {
                 }
                 return false;
             }
+            if (words[0] == "back") {
+                host.PressKey(KeyCode.Escape);
+                return true;
+            }
             if (host.MenuOpen) {
                 var toggle = typeof(gameScript).GetField(words[0].Replace("lines", "Lines").Replace("mode", "Mode") + "Switch");
                 if (toggle != null) {
@@ -137,7 +141,6 @@ namespace LorsaTor.WordSearch.Example {
                     host.Drag(cells[0], cells[1], cells[2], cells[3]);
                     return true;
                 case "menu": game.OnMenuClicked(); return true;
-                case "back": host.PressKey(KeyCode.Escape); return true;
                 case "mainmenu": game.mainMenuClick(); return true;
             }
             return false;

@@ -71,19 +71,6 @@ namespace Tests {
         }
 
         [Fact]
-        public void FindingTheLastWordCompletesThePuzzleWithTimeAndScore() {
-            Host host = NewHost();
-            host.NewGame(GameType.Standard, GridSize.Small);
-            Seconds(host, 65);
-            foreach (word entry in Placed(host)) Find(host, entry);
-            Assert.True(host.DialogOpen);
-            Assert.Equal("Puzzle Completed!", Text(host.Game.dialogTitle));
-            // 2000 less 200 for the minute and 3 for each of the 5 seconds.
-            Assert.StartsWith("Congratulations!\nThe time taken was 01:05. You scored 1785 points.", Text(host.Game.dialogText));
-            Assert.False(gameScript.savedGameExists());
-        }
-
-        [Fact]
         public void ACountdownThatRunsOutWarnsThenEndsTheGame() {
             Host host = NewHost();
             host.NewGame(GameType.CountDown, GridSize.Small);

@@ -20,11 +20,15 @@ namespace Tests {
         }
 
         [Fact]
-        public void AFinishedGameShowsOnTheLeaderboardScreen() {
+        public void AFinishedGameShowsItsScoreThenTheLeaderboardScreen() {
             Host host = NewHost();
             host.NewGame(GameType.Standard, GridSize.Small);
             Seconds(host, 65);
             foreach (word entry in Placed(host)) Find(host, entry);
+            Assert.Equal("Puzzle Completed!", Text(host.Game.dialogTitle));
+            // 2000 less 200 for the minute and 3 for each of the 5 seconds.
+            Assert.Equal("Congratulations!\nThe time taken was 01:05. You scored 1785 points. That is your best of all time!", Text(host.Game.dialogText));
+            Assert.False(gameScript.savedGameExists());
             host.Game.dialogLeaderboard();
             host.Frame(0);
             // No server answers here: the screen opens all the same.
