@@ -19,14 +19,13 @@ namespace LorsaTor.WordSearch {
 
         private static readonly HttpClient client = new HttpClient();
         private AWSLeaderBoardResult weekLeaderboard;
-        private AWSLeaderBoardResult allLeaderboard;
 
         private AWSUtils() {
         }
 
         public void setupAWS(GameObject gameObject) {
             getIdentity();
-            send(new HttpRequestMessage(HttpMethod.Get, serverAddress + "leaderboard?all=false"), false);
+            send(new HttpRequestMessage(HttpMethod.Get, serverAddress + "leaderboard?all=false"));
         }
 
         /// <summary>
@@ -46,20 +45,16 @@ namespace LorsaTor.WordSearch {
             save.hash = Convert.ToHexString(hash).ToLowerInvariant();
             HttpRequestMessage request = new HttpRequestMessage(HttpMethod.Post, serverAddress + "score");
             request.Content = new StringContent(JsonUtility.ToJson(save), Encoding.UTF8, "application/json");
-            send(request, save.all);
+            send(request);
         }
 
-        private async void send(HttpRequestMessage request, bool all) {
+        private async void send(HttpRequestMessage request) {
             try {
                 HttpResponseMessage response = await client.SendAsync(request);
                 string json = await response.Content.ReadAsStringAsync();
                 AWSLeaderBoardResult result = JsonUtility.FromJson<AWSLeaderBoardResult>(json);
                 Debug.Log("Leaderboard answer: " + result);
-                if (all) {
-                    allLeaderboard = result;
-                } else {
-                    weekLeaderboard = result;
-                }
+                weekLeaderboard = result;
                 LeaderboardUpdate?.Invoke(this, EventArgs.Empty);
             } catch (Exception ex) {
                 Debug.Log("Leaderboard server not reached: " + ex.Message);
@@ -73,12 +68,15 @@ namespace LorsaTor.WordSearch {
             return weekLeaderboard;
         }
 
+        /// <summary>
+        /// Only the week board is asked for (scores are sent with all = false), so there is no
+        /// all-time game to return.
+        /// </summary>
         public AWSGame getGame(int gameID, bool all) {
-            AWSLeaderBoardResult leaderboard = all ? allLeaderboard : weekLeaderboard;
-            if (leaderboard == null || leaderboard.games == null) {
+            if (all || weekLeaderboard == null || weekLeaderboard.games == null) {
                 return null;
             }
-            foreach (AWSGame game in leaderboard.games) {
+            foreach (AWSGame game in weekLeaderboard.games) {
                 if (("" + gameID).Equals(game.game)) {
                     return game;
                 }

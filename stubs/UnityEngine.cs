@@ -122,7 +122,6 @@ namespace UnityEngine {
         public string tag { get { return gameObject.tag; } set { gameObject.tag = value; } }
 
         public T GetComponent<T>() { return gameObject.GetComponent<T>(); }
-        public T GetComponentInChildren<T>() { return gameObject.GetComponentInChildren<T>(); }
         public T[] GetComponentsInChildren<T>() { return gameObject.GetComponentsInChildren<T>(); }
 
         internal virtual Component clone() { return (Component)MemberwiseClone(); }
@@ -242,10 +241,6 @@ namespace UnityEngine {
     public struct Color32 {
         public byte r, g, b, a;
         public Color32(byte r, byte g, byte b, byte a) { this.r = r; this.g = g; this.b = b; this.a = a; }
-        public static implicit operator Color32(Color c) {
-            Func<float, byte> toByte = v => (byte)Math.Round(Math.Clamp(v, 0f, 1f) * 255);
-            return new Color32(toByte(c.r), toByte(c.g), toByte(c.b), toByte(c.a));
-        }
     }
 
     public static class ColorUtility {
