@@ -65,6 +65,11 @@ namespace LorsaTor.WordSearch {
             leaderboardUpdate(null, null);
         }
 
+        // AWSUtils outlives the scene, so the handler goes with this screen.
+        void OnDestroy() {
+            AWSUtils.Instance.LeaderboardUpdate -= new AWSUtils.LeaderboardUpdateHandler(leaderboardUpdate);
+        }
+
         private void updateScreen() {
             Debug.Log("Update Screen based on size: " + selectedSize);
 

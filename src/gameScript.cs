@@ -409,7 +409,7 @@ public class gameScript : MonoBehaviour {
                matrix = matrix,
                entries = entries
             };
-            Debug.Log("Saving " + data.ToString);
+            Debug.Log("Saving " + data.ToString());
             BinaryFormatter bf = new BinaryFormatter();
             // File.Create overwrites any earlier save.
             FileStream file = File.Create(Application.persistentDataPath + "/" + SAVED_GAME);
@@ -452,7 +452,7 @@ public class gameScript : MonoBehaviour {
             BinaryFormatter bf = new BinaryFormatter();
             // The binder must be set before Deserialize so every type in the file goes through it.
             bf.Binder = new SavedGameBinder();
-            FileStream file = File.Open(Application.persistentDataPath + "/" + SAVED_GAME, FileMode.Open);
+            using FileStream file = File.Open(Application.persistentDataPath + "/" + SAVED_GAME, FileMode.Open);
             GameData data = (GameData)bf.Deserialize(file);
             file.Close();
 
@@ -477,7 +477,7 @@ public class gameScript : MonoBehaviour {
                return false;
             }
 
-            Debug.Log("Restored " + data.ToString);
+            Debug.Log("Restored " + data.ToString());
             bool firstWord = false;
             // The first used word not yet found becomes the current word for one-word mode.
             for (int i = 0; i < entries.Count; i++) {
@@ -938,7 +938,8 @@ public class gameScript : MonoBehaviour {
        if (gameType == GameType.Numbers || gameType == GameType.RandomLetters) {
          for (int i = 0; i < 100; i++) {
              string newWord = string.Empty;
-             for (int j = 0; j < UnityEngine.Random.Range(4, 11); j ++) {
+             int length = UnityEngine.Random.Range(4, 11);
+             for (int j = 0; j < length; j ++) {
                  if (gameType == GameType.Numbers) {
                      // Random.Range with int arguments excludes the upper bound, so this yields
                      // the character codes for '0' to '9'. The branch below yields 'A' to 'Z'.

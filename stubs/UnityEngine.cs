@@ -6,6 +6,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text.Json;
 
 namespace UnityEngine {
@@ -34,7 +35,7 @@ namespace UnityEngine {
             return GameObject.All.Where(go => go.activeInHierarchy).SelectMany(go => go.GetComponents<T>()).FirstOrDefault();
         }
 
-        /// <summary>Destroys at once (Unity waits for the end of the frame).</summary>
+        /// <summary>Destroys at once (Unity waits for the end of the frame), calling OnDestroy as Unity does.</summary>
         public static void Destroy(Object obj) {
             if (obj is GameObject gameObject) {
                 gameObject.transform.SetParent(null);
@@ -102,6 +103,9 @@ namespace UnityEngine {
         internal void remove() {
             destroyed = true;
             live.Remove(this);
+            foreach (MonoBehaviour behaviour in GetComponents<MonoBehaviour>()) {
+                behaviour.GetType().GetMethod("OnDestroy", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.Invoke(behaviour, null);
+            }
             foreach (Transform child in transform) child.gameObject.remove();
         }
 

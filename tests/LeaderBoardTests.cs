@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Net.Http;
+using System.Reflection;
 using System.Text;
 using System.Threading;
 using LeaderboardStandIn;
@@ -47,6 +48,9 @@ namespace Tests {
             board.clickBack();
             host.Frame(0);
             Assert.Equal("startPage", host.Scene);
+            // The closed screen takes no more of the online leaderboard's answers.
+            Delegate update = (Delegate)typeof(AWSUtils).GetField("LeaderboardUpdate", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(AWSUtils.Instance);
+            Assert.DoesNotContain(board, update?.GetInvocationList().Select(handler => handler.Target) ?? new object[0]);
         }
 
         [Fact]
