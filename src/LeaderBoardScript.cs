@@ -90,7 +90,7 @@ namespace LorsaTor.WordSearch {
                 }
                 var game = LeaderBoardManager.Instance.getGame(gameID);
 
-                GameObject newObj = Instantiate(ListItemPrefab) as GameObject;
+                GameObject newObj = Instantiate(ListItemPrefab);
                 newObj.transform.SetParent(Page1ContentPanel.transform);
                 // SetParent keeps the world transform by default, so the scale is reset to match
                 // the panel.
@@ -131,7 +131,7 @@ namespace LorsaTor.WordSearch {
                 var game = LeaderBoardManager.Instance.getGame(gameID);
                 var awsGame = AWSUtils.Instance.getGame(gameID, false);
 
-                GameObject newObj = Instantiate(RankItemPrefab) as GameObject;
+                GameObject newObj = Instantiate(RankItemPrefab);
                 newObj.transform.SetParent(Page2ContentPanel.transform);
                 newObj.transform.localScale = Vector3.one;
 
@@ -176,7 +176,7 @@ namespace LorsaTor.WordSearch {
             foreach (Achievement achievemment in achievements) {
                 starsEarnt += achievemment.stars;
 
-                GameObject newObj = Instantiate(AchievementItemPrefab) as GameObject;
+                GameObject newObj = Instantiate(AchievementItemPrefab);
                 newObj.transform.SetParent(Page3ContentPanel.transform);
                 newObj.transform.localScale = Vector3.one;
 

@@ -539,7 +539,7 @@ public class gameScript : MonoBehaviour {
 		for (int i = 0; i < matrixSizeY; i++) {
 			for (int j = 0; j < matrixSizeX; j++) {
 
-				Text clone = (Text)Instantiate(zeichen, Vector3.zero, Quaternion.identity);
+				Text clone = Instantiate(zeichen, Vector3.zero, Quaternion.identity);
 				clone.transform.SetParent(charMatrix.transform);
 				clone.GetComponent<RectTransform> ().anchoredPosition = new Vector2 (principalX + j*gridPixels, principalY - i*gridPixels);
 				// Row i runs down the screen and column j runs across.
@@ -557,7 +557,7 @@ public class gameScript : MonoBehaviour {
 				clone.GetComponent<puzzlecharScript> ().setMatrixPosition (i, j);
 				clone.GetComponent<puzzlecharScript>().setScreenPosition (principalX + j*gridPixels, principalY - i*gridPixels);
 
-				Image clone2 = (Image)Instantiate(gridImage, Vector3.zero, Quaternion.identity);
+				Image clone2 = Instantiate(gridImage, Vector3.zero, Quaternion.identity);
 				clone2.transform.SetParent(gridMatrix.transform);
 				clone2.material = UIMaterial;
 				clone2.raycastTarget = false;
@@ -1015,14 +1015,14 @@ public class gameScript : MonoBehaviour {
    public bool checkWord(string entry, int[] position, int[] direction) {
       int positionX = position[0];
       int positionY = position[1];
-      for (int i = 0; i < entry.ToString().Length; i++) {
+      for (int i = 0; i < entry.Length; i++) {
          // Running off the grid on any letter rejects the whole placement.
          if (positionX < 0 || positionX > matrixSizeX-1 || positionY < 0 || positionY > matrixSizeY-1) {
             return false;
          }
          // Words may cross only on a shared letter, compared without regard to case.
          if (matrix[positionY, positionX] != string.Empty) {
-            if (!string.Equals(matrix[positionY, positionX].ToString().ToUpper(), entry[i].ToString().ToUpper())) {
+            if (!string.Equals(matrix[positionY, positionX].ToUpper(), entry[i].ToString().ToUpper())) {
                return false;
             }
          }
@@ -1074,7 +1074,7 @@ public class gameScript : MonoBehaviour {
             return new Color32(130, 130, 130, 130);
         }
 
-       return new Color32(colours[colourIndex, 0], colours[colourIndex, 1], colours[colourIndex, 2], (byte) 100);
+       return new Color32(colours[colourIndex, 0], colours[colourIndex, 1], colours[colourIndex, 2], 100);
    } // getNextColor
 
    /// <summary>
@@ -1097,7 +1097,7 @@ public class gameScript : MonoBehaviour {
 
       if (isDown) {
          if ((!isDrawing1) && (actualLine == null)) {
-            actualLine = (GameObject)Instantiate(imgLine, new Vector3(startPosition.x, startPosition.y, 0), Quaternion.identity);
+            actualLine = Instantiate(imgLine, new Vector3(startPosition.x, startPosition.y, 0), Quaternion.identity);
             actualLine.transform.SetParent (GameObject.Find ("lines").transform);
             actualLine.transform.localPosition = new Vector3 (startPosition.x, startPosition.y, 0);
             actualLine.GetComponent<RectTransform> ().transform.localScale = new Vector3 (1.0f, 1.5f, 1.0f);
@@ -1111,7 +1111,7 @@ public class gameScript : MonoBehaviour {
             angle = (angle+360)%360;
             // Example: a drag at 30° gives 30/45 ≈ 0.67, which rounds to 1, so the line is drawn
             // at 45°.
-            angle = Mathf.RoundToInt((float)angle/45) * 45; //restrict the angle to be only on 45 degrees
+            angle = Mathf.RoundToInt(angle/45) * 45; //restrict the angle to be only on 45 degrees
             // The line is 4/3 of a cell longer than the drag so it covers both end cells, and it
             // is 2/3 of a cell thick. With gridPixels 90, integer division gives 120 extra length
             // and 60 thickness.
@@ -1330,7 +1330,7 @@ public class gameScript : MonoBehaviour {
 			// drag of (4,2) cells the ratio is 0.5, so the end moves to (4,4) on the diagonal. For
 			// a drag of (4,1) the ratio is 0.25, so the end stays at (4,0) on the row. The screen
 			// end point is snapped the same way so the drawn line matches the cells.
-			double margin = Mathf.Sin((float) Mathf.PI / 8);
+			double margin = Mathf.Sin(Mathf.PI / 8);
 			var directionE = matrixStart - matrixEnd;
 			var directionC = startPosition - endPosition;
 			// Equal x and y movement takes the vertical branch, where the ratio of 1 always gives
