@@ -199,7 +199,6 @@ public class gameScript : MonoBehaviour {
 
       FirebaseAnalytics.SetCurrentScreen("Game", "gameScript");
 
-      whiteBGColor = new Color();
       // "#EEE" is the shorthand form of #EEEEEE.
       UnityEngine.ColorUtility.TryParseHtmlString("#EEE", out whiteBGColor);
 
@@ -516,8 +515,8 @@ public class gameScript : MonoBehaviour {
 		float lrGap = (grid.rect.width) - (gridPixels * matrixSizeX);
 		float udGap = (grid.rect.height) - (gridPixels * matrixSizeX);
 
-		var tweenX = grid.rect.x+gridPixels/2 + lrGap/2;
-		var tweenY = (grid.transform.localPosition.y) - (grid.rect.y) - gridPixels/2 - udGap/2;
+		float principalX = grid.rect.x+gridPixels/2 + lrGap/2;
+		float principalY = (grid.transform.localPosition.y) - (grid.rect.y) - gridPixels/2 - udGap/2;
 
 		GameObject[] gameObjects;
 		// Tiles and lines from a previous game are removed before the new grid is built.
@@ -532,9 +531,6 @@ public class gameScript : MonoBehaviour {
 		}
 
 		Material UIMaterial = Resources.Load("UIMaterial", typeof(Material)) as Material;
-
-		float principalY = tweenY;
-		float principalX = tweenX;
 
 		for (int i = 0; i < matrixSizeY; i++) {
 			for (int j = 0; j < matrixSizeX; j++) {
@@ -1130,8 +1126,7 @@ public class gameScript : MonoBehaviour {
 	} // drawLine
 
    public void OnRatingClicked() {
-      string urlString = string.Empty;
-      urlString = isBible ? "https://play.google.com/store/apps/details?id=com.lorsator.biblewordsearch" : "https://play.google.com/store/apps/details?id=com.lorsator.wordsearch";
+      string urlString = isBible ? "https://play.google.com/store/apps/details?id=com.lorsator.biblewordsearch" : "https://play.google.com/store/apps/details?id=com.lorsator.wordsearch";
       Application.OpenURL(urlString);
    }
 
