@@ -117,7 +117,6 @@ public class gameScript : MonoBehaviour {
    private int showRating = 10;
    private Vector2 menuPosition;
    private bool isDown = false;
-   private bool isDrawing1 = false;
    private Vector2 matrixStart;
    private Vector2 matrixEnd;
    // We can only use one BannerView Object so create now then show/hide later
@@ -553,14 +552,14 @@ public class gameScript : MonoBehaviour {
 				clone.GetComponent<puzzlecharScript> ().setMatrixPosition (i, j);
 				clone.GetComponent<puzzlecharScript>().setScreenPosition (principalX + j*gridPixels, principalY - i*gridPixels);
 
-				Image clone2 = Instantiate(gridImage, Vector3.zero, Quaternion.identity);
-				clone2.transform.SetParent(gridMatrix.transform);
-				clone2.material = UIMaterial;
-				clone2.raycastTarget = false;
-				clone2.GetComponent<RectTransform> ().anchoredPosition = new Vector2 (principalX + j*gridPixels, principalY - i*gridPixels);
-				clone2.GetComponent<RectTransform> ().transform.localScale = new Vector3 (1.0f, 1.0f, 1.0f);
-				clone2.GetComponent<RectTransform> ().sizeDelta = new Vector2 (gridPixels, gridPixels);
-				clone2.tag = "puzzleGrid";
+				Image gridClone = Instantiate(gridImage, Vector3.zero, Quaternion.identity);
+				gridClone.transform.SetParent(gridMatrix.transform);
+				gridClone.material = UIMaterial;
+				gridClone.raycastTarget = false;
+				gridClone.GetComponent<RectTransform> ().anchoredPosition = new Vector2 (principalX + j*gridPixels, principalY - i*gridPixels);
+				gridClone.GetComponent<RectTransform> ().transform.localScale = new Vector3 (1.0f, 1.0f, 1.0f);
+				gridClone.GetComponent<RectTransform> ().sizeDelta = new Vector2 (gridPixels, gridPixels);
+				gridClone.tag = "puzzleGrid";
 			}
 		}
 
@@ -889,7 +888,7 @@ public class gameScript : MonoBehaviour {
 			int checkPositionX = (int) selectStart.x;
 			int checkPositionY = (int) selectStart.y;
 
-         string wordDown = matrix[checkPositionY, checkPositionX];
+         string selectedWord = matrix[checkPositionY, checkPositionX];
 
 			// Walks one cell per step from the selection start toward the end and builds the
 			// letters passed over. For a start of (2,3) and an end of (5,6) it takes three steps
@@ -900,16 +899,16 @@ public class gameScript : MonoBehaviour {
 				// Cells outside the grid are skipped rather than read, so a selection that runs
 				// off the edge gives a shorter string.
 				if(checkPositionX >= 0 && checkPositionY >= 0 && checkPositionX < matrix.GetLength(1) && checkPositionY < matrix.GetLength(0)) {
-               wordDown += matrix[checkPositionY, checkPositionX];
+               selectedWord += matrix[checkPositionY, checkPositionX];
 				}
 			}
 
-         wordDown = wordDown.ToLower();
-         string backwards = Reverse(wordDown);
+         selectedWord = selectedWord.ToLower();
+         string backwards = Reverse(selectedWord);
 			foreach (word entry in entries) {
             if (!entry.Found && entry.Used) {
                // A match counts in either reading direction, and the comparison ignores case.
-               if (wordDown.Equals(entry.Name.ToLower()) || backwards.Equals(entry.Name.ToLower())) {
+               if (selectedWord.Equals(entry.Name.ToLower()) || backwards.Equals(entry.Name.ToLower())) {
                   // In one-word mode, matching any word other than the current target is treated
                   // as no match.
                   if (gameType == GameType.OneWord && (entry != entries[currentWord])) {
@@ -1083,7 +1082,7 @@ public class gameScript : MonoBehaviour {
       endPosition = new Vector2(endX, endY);
       isDown = true;
       actualLine = null;
-      isDrawing1 = false;
+      isDrawing = false;
       drawLine();
       isDown = false;
       actualLine = null;
@@ -1092,14 +1091,14 @@ public class gameScript : MonoBehaviour {
 	public void drawLine () {
 
       if (isDown) {
-         if ((!isDrawing1) && (actualLine == null)) {
+         if ((!isDrawing) && (actualLine == null)) {
             actualLine = Instantiate(imgLine, new Vector3(startPosition.x, startPosition.y, 0), Quaternion.identity);
             actualLine.transform.SetParent (GameObject.Find ("lines").transform);
             actualLine.transform.localPosition = new Vector3 (startPosition.x, startPosition.y, 0);
             actualLine.GetComponent<RectTransform> ().transform.localScale = new Vector3 (1.0f, 1.5f, 1.0f);
             actualLine.GetComponent<Image> ().color = getNextColor();
             actualLine.tag = "imgLine";
-            isDrawing1 = true;
+            isDrawing = true;
          }
          if (actualLine != null) {
             Vector2 direction = endPosition - startPosition;
@@ -1115,13 +1114,13 @@ public class gameScript : MonoBehaviour {
             actualLine.GetComponent<RectTransform>().transform.localRotation = Quaternion.Euler(new Vector3(0, 0, angle));
             // Shifts the line start back by 2/3 of a cell along its angle, which centres the extra
             // length over the two end cells.
-            Vector3 directionE = Quaternion.Euler(new Vector3(0, 0, angle)) * new Vector3(-((2*gridPixels)/3), 0, 0);
-            actualLine.GetComponent<RectTransform>().transform.localPosition = new Vector3(startPosition.x + directionE.x, startPosition.y + directionE.y, 0);
+            Vector3 startOffset = Quaternion.Euler(new Vector3(0, 0, angle)) * new Vector3(-((2*gridPixels)/3), 0, 0);
+            actualLine.GetComponent<RectTransform>().transform.localPosition = new Vector3(startPosition.x + startOffset.x, startPosition.y + startOffset.y, 0);
          }
       }
       if (!isDown) {
          // Once released, the next press may create a new line.
-         isDrawing1 = false;
+         isDrawing = false;
       }
 	} // drawLine
 
@@ -1326,26 +1325,26 @@ public class gameScript : MonoBehaviour {
 			// a drag of (4,1) the ratio is 0.25, so the end stays at (4,0) on the row. The screen
 			// end point is snapped the same way so the drawn line matches the cells.
 			double margin = Mathf.Sin(Mathf.PI / 8);
-			var directionE = matrixStart - matrixEnd;
-			var directionC = startPosition - endPosition;
+			var matrixDirection = matrixStart - matrixEnd;
+			var screenDirection = startPosition - endPosition;
 			// Equal x and y movement takes the vertical branch, where the ratio of 1 always gives
 			// a diagonal.
-			bool direction = (Mathf.Abs (directionE.x) > Mathf.Abs (directionE.y));
-			if (direction) {
+			bool horizontal = (Mathf.Abs (matrixDirection.x) > Mathf.Abs (matrixDirection.y));
+			if (horizontal) {
 				matrixEnd.y = matrixStart.y;
 				endPosition.y = startPosition.y;
-				if (Mathf.Abs (directionE.y / directionE.x) > margin) {
+				if (Mathf.Abs (matrixDirection.y / matrixDirection.x) > margin) {
 					// Moves the minor axis by as many cells as the major axis, keeping its sign,
 					// so both axes step evenly.
-					matrixEnd.y = matrixEnd.y - directionE.y / Mathf.Abs (directionE.y) * Mathf.Abs (directionE.x);
-					endPosition.y = endPosition.y - directionC.y / Mathf.Abs (directionC.y) * Mathf.Abs (directionC.x);
+					matrixEnd.y = matrixEnd.y - matrixDirection.y / Mathf.Abs (matrixDirection.y) * Mathf.Abs (matrixDirection.x);
+					endPosition.y = endPosition.y - screenDirection.y / Mathf.Abs (screenDirection.y) * Mathf.Abs (screenDirection.x);
 				}
 			} else {
 				matrixEnd.x = matrixStart.x;
 				endPosition.x = startPosition.x;
-				if (Mathf.Abs (directionE.x / directionE.y) > margin) {
-					matrixEnd.x = matrixEnd.x - directionE.x / Mathf.Abs (directionE.x) * Mathf.Abs (directionE.y);
-					endPosition.x = endPosition.x - directionC.x / Mathf.Abs (directionC.x) * Mathf.Abs (directionC.y);
+				if (Mathf.Abs (matrixDirection.x / matrixDirection.y) > margin) {
+					matrixEnd.x = matrixEnd.x - matrixDirection.x / Mathf.Abs (matrixDirection.x) * Mathf.Abs (matrixDirection.y);
+					endPosition.x = endPosition.x - screenDirection.x / Mathf.Abs (screenDirection.x) * Mathf.Abs (screenDirection.y);
 				}
 			}
 			searchNeeded = true;
